@@ -17,12 +17,9 @@ using System.Xml.Serialization;
 using System.Net.NetworkInformation;
 using System.ServiceProcess;
 using System.Collections.Generic;
-using Thin_Agent_Service.NetworkData;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Runtime.InteropServices;
-using Thin_Agent_Service;
-using SMCWMI;
 using System.Management;
 
 namespace ThinAgentService
