@@ -71,15 +71,16 @@ namespace ThinAgentService
         {
             try
             {
-                //open path
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey(path);
+                //open path, closed again on return
+                using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(path))
+                {
+                    //if not found
+                    if (rk == null)
+                        return "";
 
-                //if not found
-                if (rk == null)
-                    return "";
-
-                //return register value
-                return (string)rk.GetValue(key, "");
+                    //return register value
+                    return (string)rk.GetValue(key, "");
+                }
             }
             catch
             {

@@ -56,6 +56,9 @@ namespace ThinAgentService
             List<string> list = new List<string>();
             string result = "";
             char[] separators = { ' ', '\t' };
+            // Set once the wait below is over; the process is closed only after that, so the wait
+            // never reaches a closed process or the next call's run.
+            ManualResetEvent waited = new ManualResetEvent(false);
 
             process.Start();
 			
@@ -76,6 +79,10 @@ namespace ThinAgentService
                 catch (Exception ex)
                 {
                     Console.WriteLine("[SAS3] wait to long at getControllerIndexList: " + ex.Message);
+                }
+                finally
+                {
+                    waited.Set();
                 }
 
 
@@ -99,12 +106,17 @@ namespace ThinAgentService
                 }
                 catch (Exception ex)
                 {
+                    waited.WaitOne();
+                    waited.Close();
+                    this.process.Close();
                     // Only the message of the original exception is kept, prefixed with the method
                     // name.
                     throw new Exception("[SAS3] getControllerIndexList: " + ex.Message);
                 }
                 sr.Close();
             }
+            waited.WaitOne();
+            waited.Close();
             this.process.Close();
             return list;
         }
@@ -187,6 +199,7 @@ namespace ThinAgentService
                 }
                 catch (Exception ex)
                 {
+                    this.process.Close();
                     throw new Exception("[SAS3] getController: " + ex.Message);
                 }
                 sr.Close();
@@ -355,6 +368,7 @@ namespace ThinAgentService
                 }
                 catch (Exception ex)
                 {
+                    this.process.Close();
                     throw new Exception("[SAS3] getVolume: " + ex.Message);
                 }
                 sr.Close();
@@ -521,6 +535,7 @@ namespace ThinAgentService
                 } 
                 catch (Exception ex)
                 {
+                    this.process.Close();
                     throw new Exception("[SAS3] getDisk: " + ex.Message);
                 }
                 sr.Close();

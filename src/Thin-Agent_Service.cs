@@ -857,12 +857,12 @@ namespace ThinAgentService
             return str;
         }
         /// <summary>
-        /// Releases the counter, so no sampling should follow on this instance.
+        /// Releases the counter, if it was created, so no sampling should follow on this instance.
         /// </summary>
         public void Close()
         {
-            cpuCounter.Close();
-            cpuCounter.Dispose();
+            cpuCounter?.Close();
+            cpuCounter?.Dispose();
         }
     }
 }
