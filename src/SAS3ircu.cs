@@ -70,8 +70,7 @@ namespace ThinAgentService
                 // below can finish. Errors here are only written to the console.
                 try
                 {
-                    bool exited = process.WaitForExit(60000);
-                    if (exited == false)
+                    if (!process.WaitForExit(60000))
                     {
                         process.Kill();
                     }
@@ -162,7 +161,7 @@ namespace ThinAgentService
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     ctrl.setCtrlType(result.Trim());
                                 }
-                                else if (result.ToLower().ToLower().Contains(src3))
+                                else if (result.ToLower().Contains(src3))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     ctrl.setBiosVer(result.Trim());
@@ -180,7 +179,7 @@ namespace ThinAgentService
                                 else if (result.ToLower().Contains(src6))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
-                                    ctrl.setRaidSupport(result.Trim() == "Yes" ? true : false);
+                                    ctrl.setRaidSupport(result.Trim() == "Yes");
                                 }
                                 else if (result.ToLower().Contains(src7))
                                 {
@@ -249,9 +248,10 @@ namespace ThinAgentService
                                     // Name is "<controller_index>-<volume ID>", e.g. controller 0
                                     // and ID 286 give "0-286".
                                     info.setVolumeName(controller_index + "-" + result.Trim());
-                                    // Mapping index is 323 minus the volume ID, e.g. 286 gives 37.
-                                    // A non-numeric ID makes int.Parse throw.
-                                    info.setVolumeMappingIndex(int.Parse("323") - int.Parse(result.Trim()));
+                                    // Mapping index is SAS_3008_VOLUME_MAX_INDEX (323) minus the
+                                    // volume ID, e.g. 286 gives 37. A non-numeric ID makes
+                                    // int.Parse throw.
+                                    info.setVolumeMappingIndex(Const.SAS_3008_VOLUME_MAX_INDEX - int.Parse(result.Trim()));
                                 }
                                 else if (result.ToLower().Contains(src3))
                                 {
@@ -273,28 +273,28 @@ namespace ThinAgentService
                                     // Substring checks in this order, first match wins, and any
                                     // other text becomes "N/A". The cleaned raw text is kept
                                     // separately as the detail status.
-                                    if (result.ToLower().Contains("Degraded".ToLower()))
+                                    if (result.ToLower().Contains(Const.STATUS_DEGRADED.ToLower()))
                                     {
-                                        info.setVolumeStatus("PredictiveFailureAnalysis");
+                                        info.setVolumeStatus(Const.STATUS_WARNING);
                                     }
-                                    else if (result.ToLower().Contains("Okay".ToLower())
-                                        || result.ToLower().Contains("Online".ToLower())
-                                        || result.ToLower().Contains("Initializing".ToLower()))
+                                    else if (result.ToLower().Contains(Const.STATUS_OKAY.ToLower())
+                                        || result.ToLower().Contains(Const.STATUS_ONLINE.ToLower())
+                                        || result.ToLower().Contains(Const.STATUS_INIT.ToLower()))
                                     {
-                                        info.setVolumeStatus("OK");
+                                        info.setVolumeStatus(Const.STATUS_OK);
                                     }
-                                    else if (result.ToLower().Contains("Failed".ToLower()))
+                                    else if (result.ToLower().Contains(Const.STATUS_FAILED.ToLower()))
                                     {
-                                        info.setVolumeStatus("Fail");
+                                        info.setVolumeStatus(Const.STATUS_FAIL);
                                     }
-                                    else if (result.ToLower().Contains("Missing".ToLower()))
+                                    else if (result.ToLower().Contains(Const.STATUS_MISSING.ToLower()))
                                     {
                                         isMissing = true;
-                                        info.setVolumeStatus("Missing");
+                                        info.setVolumeStatus(Const.STATUS_MISSING);
                                     }
                                     else
                                     {
-                                        info.setVolumeStatus("N/A");
+                                        info.setVolumeStatus(Const.STATUS_UNKNOWN);
                                     }
                                 } 
                                 else if (result.ToLower().Contains(src5)) 
@@ -452,29 +452,29 @@ namespace ThinAgentService
                                     // Unlike getVolume, this compares the whole cleaned state with
                                     // Equals, so only an exact, case-insensitive state maps to a
                                     // status. Anything else becomes "N/A".
-                                    if (result.ToLower().Equals("Degraded".ToLower()))
+                                    if (result.ToLower().Equals(Const.STATUS_DEGRADED.ToLower()))
                                     {
-                                        info.setStatus("PredictiveFailureAnalysis");
+                                        info.setStatus(Const.STATUS_WARNING);
                                     }
-                                    else if (result.ToLower().Equals("Optimal".ToLower())
-                                        || result.ToLower().Equals("Online".ToLower())
-                                        || result.ToLower().Equals("HotSpare".ToLower())
-                                        || result.ToLower().Equals("Ready".ToLower()))
+                                    else if (result.ToLower().Equals(Const.STATUS_OPTIMAL.ToLower())
+                                        || result.ToLower().Equals(Const.STATUS_ONLINE.ToLower())
+                                        || result.ToLower().Equals(Const.STATUS_HOT_SPARE.ToLower())
+                                        || result.ToLower().Equals(Const.STATUS_READY.ToLower()))
                                     {
-                                        info.setStatus("OK");
+                                        info.setStatus(Const.STATUS_OK);
                                     }
-                                    else if (result.ToLower().Equals("Failed".ToLower()))
+                                    else if (result.ToLower().Equals(Const.STATUS_FAILED.ToLower()))
                                     {
-                                        info.setStatus("Fail");
+                                        info.setStatus(Const.STATUS_FAIL);
                                     }
-                                    else if (result.ToLower().Equals("Missing".ToLower())
-                                        || result.ToLower().Equals("Standby".ToLower()))
+                                    else if (result.ToLower().Equals(Const.STATUS_MISSING.ToLower())
+                                        || result.ToLower().Equals(Const.STATUS_STANDBY.ToLower()))
                                     {
-                                        info.setStatus("Missing");
+                                        info.setStatus(Const.STATUS_MISSING);
                                     }
                                     else
                                     {
-                                        info.setStatus("N/A");
+                                        info.setStatus(Const.STATUS_UNKNOWN);
                                     }
                                 }
                                 else if (result.ToLower().Contains(src7))
