@@ -50,7 +50,7 @@ namespace ThinAgentService
         public List<string> getControllerIndexList() 
         {
             // Only lines containing this model text count as controller entries.
-            string src = "SAS3008";
+            string controllerModel = "SAS3008";
             this.process.StartInfo.Arguments = "list";
 
             List<string> list = new List<string>();
@@ -94,7 +94,7 @@ namespace ThinAgentService
                     // ReadLine returns null once the utility's output ends, which stops the loop.
                     while ((result = sr.ReadLine()) != null) 
                     {
-                        if (result.Contains(src))
+                        if (result.Contains(controllerModel))
                         {
                             // After trimming, each run of whitespace collapses to one space so the
                             // split yields the leading column, e.g. "  0   SAS3008 ..." gives "0".
@@ -126,13 +126,13 @@ namespace ThinAgentService
         /// </summary>
         public SAS3ircuInfo getController(string index)
         {
-            string src1 = "controller information";
-            string src2 = "controller type";
-            string src3 = "bios version";
-            string src4 = "firmware version";
-            string src5 = "channel description";
-            string src6 = "raid support";
-            string src7 = "ir volume information";
+            string controllerInfoKey = "controller information";
+            string controllerTypeKey = "controller type";
+            string biosVersionKey = "bios version";
+            string firmwareVersionKey = "firmware version";
+            string channelDescriptionKey = "channel description";
+            string raidSupportKey = "raid support";
+            string irVolumeInfoKey = "ir volume information";
             string result = "";
             SAS3ircuInfo ctrl = null;
 
@@ -147,41 +147,41 @@ namespace ThinAgentService
                 {
                     while ((result = sr.ReadLine()) != null) 
                     {
-                        if (result.ToLower().Contains(src1))
+                        if (result.ToLower().Contains(controllerInfoKey))
                         {
                             // The record is created only when the heading is seen, so output
                             // without it leaves ctrl null.
                             ctrl = new SAS3ircuInfo();
                             while ((result = sr.ReadLine()) != null)
                             {
-                                if (result.ToLower().Contains(src2))
+                                if (result.ToLower().Contains(controllerTypeKey))
                                 {
                                     // Keeps the text after the first colon. A line without a colon
                                     // gives IndexOf -1, so Substring(0) keeps the whole line.
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     ctrl.setCtrlType(result.Trim());
                                 }
-                                else if (result.ToLower().Contains(src3))
+                                else if (result.ToLower().Contains(biosVersionKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     ctrl.setBiosVer(result.Trim());
                                 }
-                                else if (result.ToLower().Contains(src4))
+                                else if (result.ToLower().Contains(firmwareVersionKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     ctrl.setFwVer(result.Trim());
                                 }
-                                else if (result.ToLower().Contains(src5))
+                                else if (result.ToLower().Contains(channelDescriptionKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     ctrl.setDescription(result.Trim());
                                 }
-                                else if (result.ToLower().Contains(src6))
+                                else if (result.ToLower().Contains(raidSupportKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     ctrl.setRaidSupport(result.Trim() == "Yes");
                                 }
-                                else if (result.ToLower().Contains(src7))
+                                else if (result.ToLower().Contains(irVolumeInfoKey))
                                 {
                                     // Parses index as given, not the digits-only form sent to the
                                     // utility, so non-digit text throws here. This also marks the
@@ -215,13 +215,13 @@ namespace ThinAgentService
         /// </summary>
         public List<SAS3ircuInfo> getVolume(string index, short controller_index) 
         {
-            string src1 = "ir volume information";
-            string src2 = "volume id";
-            string src3 = "size";
-            string src4 = "status of volume";
-            string src5 = "raid level";
-            string src6 = "enclosure#/slot#";
-            string src7 = "physical device information";
+            string irVolumeInfoKey = "ir volume information";
+            string volumeIdKey = "volume id";
+            string sizeKey = "size";
+            string volumeStatusKey = "status of volume";
+            string raidLevelKey = "raid level";
+            string enclosureSlotKey = "enclosure#/slot#";
+            string physicalDeviceInfoKey = "physical device information";
             string result = "";
             List<SAS3ircuInfo> list = new List<SAS3ircuInfo>();
             this.process.StartInfo.Arguments = Regex.Replace(index ?? "", @"[^0-9]", "") + " display";
@@ -234,7 +234,7 @@ namespace ThinAgentService
                 {
                     while ((result = sr.ReadLine()) != null)
                     {
-                        if (result.ToLower().Contains(src1))
+                        if (result.ToLower().Contains(irVolumeInfoKey))
                         {
                             SAS3ircuInfo info = new SAS3ircuInfo();
                             // Set when the current volume's status contains "Missing"; it changes
@@ -242,7 +242,7 @@ namespace ThinAgentService
                             bool isMissing = false;
                             while ((result = sr.ReadLine()) != null)
                             {
-                                if (result.ToLower().Contains(src2))
+                                if (result.ToLower().Contains(volumeIdKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     // Name is "<controller_index>-<volume ID>", e.g. controller 0
@@ -253,7 +253,7 @@ namespace ThinAgentService
                                     // int.Parse throw.
                                     info.setVolumeMappingIndex(Const.SAS_3008_VOLUME_MAX_INDEX - int.Parse(result.Trim()));
                                 }
-                                else if (result.ToLower().Contains(src3))
+                                else if (result.ToLower().Contains(sizeKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     // Divides by 1024 and truncates to two decimals, e.g. 476940
@@ -261,7 +261,7 @@ namespace ThinAgentService
                                     // stored.
                                     info.setVolumeSize((float) (Math.Truncate((long.Parse(result.Trim())) / 1024.0 * 100) / 100.0));
                                 }
-                                else if (result.ToLower().Contains(src4))
+                                else if (result.ToLower().Contains(volumeStatusKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     // All whitespace goes first so a bracketed tag becomes one run
@@ -297,7 +297,7 @@ namespace ThinAgentService
                                         info.setVolumeStatus(Const.STATUS_UNKNOWN);
                                     }
                                 } 
-                                else if (result.ToLower().Contains(src5)) 
+                                else if (result.ToLower().Contains(raidLevelKey)) 
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     info.setRaidLv(result.Trim());
@@ -315,7 +315,7 @@ namespace ThinAgentService
                                         info = new SAS3ircuInfo();
                                     }
                                 }
-                                else if (result.ToLower().Contains(src6)) 
+                                else if (result.ToLower().Contains(enclosureSlotKey)) 
                                 {
                                     List<string> ids = new List<string>();
                                     // The value looks like "2:5" and is split at its own colon
@@ -330,7 +330,7 @@ namespace ThinAgentService
                                     // outer key checks.
                                     while ((result = sr.ReadLine())  != null)
                                     {
-                                        if (result.ToLower().Contains(src6))
+                                        if (result.ToLower().Contains(enclosureSlotKey))
                                         {
                                             result = result.Substring(result.IndexOf(":") + 1).Trim();
                                             ids.Add("C" + controller_index +
@@ -355,7 +355,7 @@ namespace ThinAgentService
                                         }
                                     }
                                 }
-                                else if (result.ToLower().Contains(src7))
+                                else if (result.ToLower().Contains(physicalDeviceInfoKey))
                                 {
                                     // The physical device heading marks the end of all volumes.
                                     break;
@@ -385,17 +385,17 @@ namespace ThinAgentService
         /// </summary>
         public List<SAS3ircuInfo> getDisk(string index, short controller_index) 
         {
-            string src1 = "physical device information";
-            string src2 = "slot #";
-            string src3 = "firmware revision";
-            string src4 = "size";
-            string src5 = "enclosure #";
-            string src6 = "state";
-            string src7 = "manufacturer";
-            string src8 = "model number";
-            string src9 = "serial no";
-            string src10 = "drive type";
-            string src11 = "enclosure information";
+            string physicalDeviceInfoKey = "physical device information";
+            string slotKey = "slot #";
+            string firmwareRevisionKey = "firmware revision";
+            string sizeKey = "size";
+            string enclosureKey = "enclosure #";
+            string stateKey = "state";
+            string manufacturerKey = "manufacturer";
+            string modelNumberKey = "model number";
+            string serialNoKey = "serial no";
+            string driveTypeKey = "drive type";
+            string enclosureInfoKey = "enclosure information";
             string result = "";
             List<SAS3ircuInfo> list = new List<SAS3ircuInfo>();
 
@@ -410,7 +410,7 @@ namespace ThinAgentService
                     
                     while ((result = sr.ReadLine()) != null) 
                     {
-                        if (result.ToLower().Contains(src1))
+                        if (result.ToLower().Contains(physicalDeviceInfoKey))
                         {
                             SAS3ircuInfo info = new SAS3ircuInfo();
                             bool isMissing = false;
@@ -419,19 +419,19 @@ namespace ThinAgentService
                                 // Keys are tested in this order and the first substring match
                                 // wins, so a line holding several keys sets only the first one's
                                 // field.
-                                if (result.ToLower().Contains(src2))
+                                if (result.ToLower().Contains(slotKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     // Int16.Parse throws on non-numeric text or values beyond the
                                     // short range, which aborts the whole scan.
                                     info.setSlotId(Int16.Parse(result.Trim()));
                                 }
-                                else if (result.ToLower().Contains(src5))
+                                else if (result.ToLower().Contains(enclosureKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     info.setEnclosureID(Int16.Parse(result.Trim()));
                                 }
-                                else if (result.ToLower().Contains(src4))
+                                else if (result.ToLower().Contains(sizeKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1).Trim();
                                     // Keeps the text before the first "/", e.g.
@@ -440,7 +440,7 @@ namespace ThinAgentService
                                     result = result.Substring(0, result.IndexOf("/"));
                                     info.setSize((float)(Math.Truncate((long.Parse(result.Trim())) / 1024.0 * 100) / 100.0));
                                 }
-                                else if (result.ToLower().Contains(src6))
+                                else if (result.ToLower().Contains(stateKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     result = Regex.Replace(result.Trim(), @"\s+", "");
@@ -477,27 +477,27 @@ namespace ThinAgentService
                                         info.setStatus(Const.STATUS_UNKNOWN);
                                     }
                                 }
-                                else if (result.ToLower().Contains(src7))
+                                else if (result.ToLower().Contains(manufacturerKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     info.setManufacture(result.Trim());
                                 } 
-                                else if (result.ToLower().Contains(src3))
+                                else if (result.ToLower().Contains(firmwareRevisionKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     info.setHddFwVer(result.Trim());
                                 }
-                                else if (result.ToLower().Contains(src8))
+                                else if (result.ToLower().Contains(modelNumberKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     info.setModel(result.Trim());
                                 }
-                                else if (result.ToLower().Contains(src9))
+                                else if (result.ToLower().Contains(serialNoKey))
                                 {
                                     result = result.Substring(result.IndexOf(":") + 1);
                                     info.setSN(result.Trim());
                                 }
-                                else if (result.ToLower().Contains(src10))
+                                else if (result.ToLower().Contains(driveTypeKey))
                                 {
                                     if (!isMissing)
                                     {
@@ -521,7 +521,7 @@ namespace ThinAgentService
                                     }
                                     isMissing = false;
                                 }
-                                else if (result.ToLower().Contains(src11)) 
+                                else if (result.ToLower().Contains(enclosureInfoKey)) 
                                 {
                                     // The enclosure information heading ends the disk section.
                                     break;

@@ -57,7 +57,7 @@ namespace ThinAgentService
         /// </summary>
         public List<IntelRSTeInfo> getVolume()
         {
-            String volume_infromation = "VOLUME INFORMATION";
+            String volume_information = "VOLUME INFORMATION";
             String volume_name = "Name: ";
             String volume_num_disks = "Num Disks: ";
             String volume_state = "State: ";
@@ -81,7 +81,7 @@ namespace ThinAgentService
                 {
                     while ((line = myOutput.ReadLine()) != null)
                     {
-                        if (line.Contains(volume_infromation))
+                        if (line.Contains(volume_information))
                         {
                             IntelRSTeInfo volume = new IntelRSTeInfo();
                             // The inner loop consumes lines from the same reader, so once a block
@@ -183,7 +183,7 @@ namespace ThinAgentService
         /// </summary>
         public string getDiskState(String id)
         {
-            String disk_infromation = "DISK INFORMATION";
+            String disk_information = "DISK INFORMATION";
             String disk_state = "State: ";
             String line = "";
             String result = "";
@@ -199,7 +199,7 @@ namespace ThinAgentService
                 {
                     while ((line = myOutput.ReadLine()) != null)
                     {
-                        if (line.Contains(disk_infromation))
+                        if (line.Contains(disk_information))
                         {
                             while ((line = myOutput.ReadLine()) != null)
                             {
@@ -230,7 +230,7 @@ namespace ThinAgentService
         /// </summary>
         public string getDiskSN(String id)
         {
-            String disk_infromation = "DISK INFORMATION";
+            String disk_information = "DISK INFORMATION";
             String disk_sn = "Serial Number: ";
             String line = "";
             String result = "";
@@ -245,7 +245,7 @@ namespace ThinAgentService
                 {
                     while ((line = myOutput.ReadLine()) != null)
                     {
-                        if (line.Contains(disk_infromation))
+                        if (line.Contains(disk_information))
                         {
                             while ((line = myOutput.ReadLine()) != null)
                             {
@@ -294,7 +294,7 @@ namespace ThinAgentService
         /// </summary>
         public string getSN(int index)
         {
-            String nf = "N/A";
+            String result = "N/A";
             String sn = "Serial Number:";
             process.StartInfo.Arguments = "-i /dev/pd" + index;
             process.Start();
@@ -306,14 +306,14 @@ namespace ThinAgentService
                 {
                     if (line.Contains(sn))
                     {
-                        nf = line.Replace(sn, "").Trim();
+                        result = line.Replace(sn, "").Trim();
                         break;
                     }
                 }
                 myOutput.Close();
             }
 			process.Close();
-			return nf;
+			return result;
         }
         /// <summary>
         /// Returns "OK", "PredictiveFailureAnalysis", "Fail" or "N/A" from the health check of one
@@ -321,8 +321,8 @@ namespace ThinAgentService
         /// </summary>
         public string getStatus(int index, int type)
         {
-            String nf = "test result: ";
-            String nf1 = "SMART overall-health";
+            String testResult = "test result: ";
+            String overallHealth = "SMART overall-health";
             process.StartInfo.Arguments = "-H /dev/pd" + index;
             // Only type 2 selects /dev/nvme; every other value keeps /dev/pd.
             if(type==2){
@@ -330,8 +330,8 @@ namespace ThinAgentService
             }
             process.Start();
 
-            String line;
-            int message_length = nf.Length;
+            String output;
+            int message_length = testResult.Length;
             String result = "N/A";
             bool errorCheck = false;
 
@@ -340,24 +340,24 @@ namespace ThinAgentService
             {
                 // The whole output is read at once because the result text runs from a label to
                 // the end of the output rather than to the end of one line.
-                line = myOutput.ReadToEnd();
+                output = myOutput.ReadToEnd();
 
                 // If no "SMART overall-health" line appears, the answer is "N/A" whatever else was
                 // found.
-                int indexSearch = line.LastIndexOf(nf1);
+                int indexSearch = output.LastIndexOf(overallHealth);
                 if (indexSearch != -1)
                 {
                     //to know if smart is enabled
                     errorCheck = true;
                 }
-                indexSearch = line.LastIndexOf(nf);
+                indexSearch = output.LastIndexOf(testResult);
                 if (indexSearch != -1)
                 {
                     
                     // Everything after the last "test result: " is kept with line breaks removed,
                     // so "test result: PASSED\r\n" gives "PASSED", while trailing text as in
                     // "PASSED\r\nNote\r\n" gives "PASSEDNote".
-                    result = line.Substring(indexSearch + message_length, line.Length - (indexSearch + message_length)).Replace("\r\n", "");
+                    result = output.Substring(indexSearch + message_length, output.Length - (indexSearch + message_length)).Replace("\r\n", "");
                     result = result.Replace("\r", "");
                 }
                 myOutput.Close();
@@ -399,7 +399,7 @@ namespace ThinAgentService
         {
             bool status = false;
             String result = "N/A";
-            String nf1 = "SMART support is:";
+            String smartSupport = "SMART support is:";
             String check_status = "Enabled";
             String fw = "Firmware Version:";
             process.StartInfo.Arguments = "-i /dev/pd" + index;
@@ -416,7 +416,7 @@ namespace ThinAgentService
                     }
                     // A support line without "Enabled" does not stop the scan, so a later support
                     // line can still set the status.
-                    int indexSearch = line.LastIndexOf(nf1);
+                    int indexSearch = line.LastIndexOf(smartSupport);
                     if (indexSearch != -1)
                     {
                         if (line.Substring(indexSearch).Contains(check_status))
@@ -448,9 +448,9 @@ namespace ThinAgentService
         {
             bool status = false;
             String result = "N/A";
-            String nf1 = "SMART support is:";
+            String smartSupport = "SMART support is:";
             String check_status = "Enabled";
-            String fw = "Rotation Rate:";
+            String rotationRate = "Rotation Rate:";
             process.StartInfo.Arguments = "-i /dev/pd" + index;
             process.Start();
             //* Read the output
@@ -459,14 +459,14 @@ namespace ThinAgentService
             {
                 while ((line = myOutput.ReadLine()) != null)
                 {
-                    if (line.Contains(fw))
+                    if (line.Contains(rotationRate))
                     {
-                        result = line.Replace(fw, "").Trim();
+                        result = line.Replace(rotationRate, "").Trim();
                         // "Rotation Rate: 7200 rpm" becomes "7200"; text without "rpm" is returned
                         // trimmed as it is.
                         result = result.Replace("rpm", "").Trim();
                     }
-                    int indexSearch = line.LastIndexOf(nf1);
+                    int indexSearch = line.LastIndexOf(smartSupport);
                     if (indexSearch != -1)
                     {
                         if (line.Substring(indexSearch).Contains(check_status))
@@ -525,7 +525,7 @@ namespace ThinAgentService
         {
             bool status = false;
             String result = "N/A";
-            String nf1 = "SMART support is:";
+            String smartSupport = "SMART support is:";
             String check_status = "Enabled";
             String sn = "Serial Number:";
             process.StartInfo.Arguments = "-i /dev/csmi" + index;
@@ -540,7 +540,7 @@ namespace ThinAgentService
                     {
                         result = line.Replace(sn, "").Trim();
                     }
-                    int indexSearch = line.LastIndexOf(nf1);
+                    int indexSearch = line.LastIndexOf(smartSupport);
                     if (indexSearch != -1)
                     {
                         if (line.Substring(indexSearch).Contains(check_status))
@@ -568,32 +568,32 @@ namespace ThinAgentService
         /// </summary>
         public string getRaidStatus(string index)
         {
-            String nf = "test result: ";
-            String nf1 = "SMART overall-health";
+            String testResult = "test result: ";
+            String overallHealth = "SMART overall-health";
             process.StartInfo.Arguments = "-H /dev/csmi" + index;
             process.Start();
 
-            String line;
-            int message_length = nf.Length;
+            String output;
+            int message_length = testResult.Length;
             String result = "N/A";
             bool errorCheck = false;
 
             //* Read the output
             using (System.IO.StreamReader myOutput = process.StandardOutput)
             {
-                line = myOutput.ReadToEnd();
+                output = myOutput.ReadToEnd();
 
-                int indexSearch = line.LastIndexOf(nf1);
+                int indexSearch = output.LastIndexOf(overallHealth);
                 if (indexSearch != -1)
                 {
                     //to know if smart is enabled
                     errorCheck = true;
                 }
-                indexSearch = line.LastIndexOf(nf);
+                indexSearch = output.LastIndexOf(testResult);
                 if (indexSearch != -1)
                 {
 
-                    result = line.Substring(indexSearch + message_length, line.Length - (indexSearch + message_length)).Replace("\r\n", "");
+                    result = output.Substring(indexSearch + message_length, output.Length - (indexSearch + message_length)).Replace("\r\n", "");
                     result = result.Replace("\r", "");
                 }
                 myOutput.Close();
@@ -628,7 +628,7 @@ namespace ThinAgentService
         {
             bool status = false;
             String result = "N/A";
-            String nf1 = "SMART support is:";
+            String smartSupport = "SMART support is:";
             String check_status = "Enabled";
             String fw = "Firmware Version:";
             process.StartInfo.Arguments = "-i /dev/csmi" + index;
@@ -643,7 +643,7 @@ namespace ThinAgentService
                     {
                         result = line.Replace(fw, "").Trim();
                     }
-                    int indexSearch = line.LastIndexOf(nf1);
+                    int indexSearch = line.LastIndexOf(smartSupport);
                     if (indexSearch != -1)
                     {
                         if (line.Substring(indexSearch).Contains(check_status))
