@@ -44,14 +44,14 @@ namespace ThinAgentService
                 string result = "unknown";
 
                 //get value
-                string value = HKLM_GetString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName");
-                string value2 = HKLM_GetString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "CSDVersion");
+                string productName = HKLM_GetString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName");
+                string servicePack = HKLM_GetString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "CSDVersion");
 
                 //if not equal blank
-                if (value != "")
+                if (productName != "")
                 {
                     //set result
-                    result = (value.StartsWith("Microsoft") ? "" : "Microsoft ") + value + ((value2 != "") ? (" " + value2) : "");
+                    result = (productName.StartsWith("Microsoft") ? "" : "Microsoft ") + productName + ((servicePack != "") ? (" " + servicePack) : "");
                 }
 
                 //set OS Name

@@ -757,8 +757,7 @@ namespace ThinAgentService
         public static int RemoveDev(byte PhysicalDiskIndex)
         {
             // The library's byte result is widened to int without change.
-            byte result = Lib_disableDevice(PhysicalDiskIndex);
-            return result;
+            return Lib_disableDevice(PhysicalDiskIndex);
         }
 
         /// <summary>
@@ -776,11 +775,9 @@ namespace ThinAgentService
         /// </summary>
         public static bool getSmartStr(byte NVMeNumIndex, out string strSmart)
         {
-            string smartStr;
             IntPtr ptrSmartStr = Lib_getSmartStr(NVMeNumIndex);
-            smartStr = Marshal.PtrToStringAnsi(ptrSmartStr);
+            strSmart = Marshal.PtrToStringAnsi(ptrSmartStr);
             Marshal.FreeHGlobal(ptrSmartStr);
-            strSmart = smartStr;
             return true;
         }
 
@@ -789,11 +786,9 @@ namespace ThinAgentService
         /// </summary>
         public static bool getSerialNumber(byte PhysicalDiskIndex, out string strSerialNumber)
         {
-            string serialNumber;
             IntPtr ptrSerialNumber = Lib_getSerialNumber(PhysicalDiskIndex);
-            serialNumber = Marshal.PtrToStringAnsi(ptrSerialNumber);
+            strSerialNumber = Marshal.PtrToStringAnsi(ptrSerialNumber);
             Marshal.FreeHGlobal(ptrSerialNumber);
-            strSerialNumber = serialNumber;
             return true;
         }
 
